@@ -1,0 +1,11 @@
+using UnityEngine;
+using Unity.Netcode;
+using Unity.Netcode.Components;
+
+public class ClientNetworkAnimator : NetworkAnimator
+{
+    protected override bool OnIsServerAuthoritative()
+    {
+        return false;
+    }
+}
