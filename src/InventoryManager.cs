@@ -499,7 +499,7 @@ public class InventoryManager : MonoBehaviour
             int newSlotIndex = selectedSlot + (mouseScroll > 0 ? 1 : -1);
 
             // Slot cycle
-            if (newSlotIndex >= 8)
+            if (newSlotIndex > 8)
             {
                 newSlotIndex = 0;
             }

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 public class InventorySlot : MonoBehaviour, IDropHandler, IPointerClickHandler, IPointerMoveHandler, IPointerExitHandler
 {
-    public InventorySlotData slotData;
+    public InventorySlotData slotData = new InventorySlotData();
 
     public Color selected;
     public Color notSelected;

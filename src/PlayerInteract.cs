@@ -34,8 +34,8 @@ public class PlayerInteract : NetworkBehaviour
         if (interactable != null && interactable.TryGetComponent<IInteractable>(out var target))
         {
             var toolCode = playerInventory.InventoryManager?.GetSelectedItem();
-            InteractServerRpc(interactable.GetComponent<NetworkObject>(), toolCode?.itemData.objectID ?? "");
-            PlayInteractAnimationClientRpc(toolCode?.itemData.objectID ?? "");
+            InteractServerRpc(interactable.GetComponent<NetworkObject>(), toolCode?.itemData?.objectID ?? "");
+            PlayInteractAnimationClientRpc(toolCode?.itemData?.objectID ?? "");
         }
     }
 

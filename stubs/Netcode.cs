@@ -96,6 +96,8 @@ namespace Unity.Netcode
                 client.GetStream().ReadExactly(id);
                 return BitConverter.ToUInt64(id);
             });
+            // Loopback answers at once: waiting for it keeps the outcome from hanging on how fast frames run here.
+            ((IAsyncResult)connecting).AsyncWaitHandle.WaitOne(1000);
             return true;
         }
 
