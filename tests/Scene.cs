@@ -43,6 +43,17 @@ static class Scene
 
     public static T Get<T>(string path) => Find(path).GetComponent<T>();
 
+    // What the show command prints, a line an object.
+    public static string[] Show()
+    {
+        var output = new System.IO.StringWriter();
+        var console = System.Console.Out;
+        System.Console.SetOut(output);
+        Run("show");
+        System.Console.SetOut(console);
+        return output.ToString().Split('\n');
+    }
+
     public static InventoryManager Manager => Get<InventoryManager>(UI);
 
     public static ushort FreePort()
