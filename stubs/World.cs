@@ -131,7 +131,7 @@ namespace UnityEngine
         // Sent to the awake scripts of an active object, also disabled ones, as the engine does.
         static void Send(Collider2D to, string message, Collider2D other)
         {
-            if (to.gameObject.activeInHierarchy)
+            if (!to.destroyed && to.gameObject.activeInHierarchy)
             {
                 foreach (var script in to.gameObject.components.OfType<MonoBehaviour>().Where(s => s.awoken).ToList())
                 {
