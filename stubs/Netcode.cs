@@ -230,10 +230,7 @@ namespace Unity.Netcode
     }
 
     [AttributeUsage(AttributeTargets.Method)]
-    public sealed class ServerRpcAttribute : Attribute
-    {
-        public bool RequireOwnership = true;
-    }
+    public sealed class ServerRpcAttribute : Attribute { }
 
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class ClientRpcAttribute : Attribute { }

@@ -16,11 +16,11 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Write(message?.ToString() ?? "Null", "", LogType.Log);
+        public static void Log(object message) => Write(message, "", LogType.Log);
 
-        public static void LogWarning(object message) => Write(message?.ToString() ?? "Null", "", LogType.Warning);
+        public static void LogWarning(object message) => Write(message, "", LogType.Warning);
 
-        public static void LogError(object message) => Write(message?.ToString() ?? "Null", "", LogType.Error);
+        public static void LogError(object message) => Write(message, "", LogType.Error);
 
         public static void LogException(Exception exception) =>
             Write(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception);
@@ -28,10 +28,11 @@ namespace UnityEngine
         // Draws in the editor's scene view only, so nothing here.
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 
-        static void Write(string message, string stackTrace, LogType type)
+        static void Write(object message, string stackTrace, LogType type)
         {
-            Console.WriteLine(type == LogType.Log ? message : type + ": " + message + (type == LogType.Exception ? "\n" + stackTrace : ""));
-            Application.Raise(message, stackTrace, type);
+            string text = message?.ToString() ?? "Null";
+            Console.WriteLine(type == LogType.Log ? text : type + ": " + text + (type == LogType.Exception ? "\n" + stackTrace : ""));
+            Application.Raise(text, stackTrace, type);
         }
     }
 
