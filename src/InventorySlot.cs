@@ -122,6 +122,7 @@ public class InventorySlot : MonoBehaviour, IDropHandler, IPointerClickHandler, 
         if(slotData.quantity <= 0)
         {
             ClearSlot();
+            return true;
         } 
 
         return false;

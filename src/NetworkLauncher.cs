@@ -55,10 +55,13 @@ public class NetworkLauncher : MonoBehaviour
             transport.ConnectionData.Port = port;
 
             // StartHost is called only when the manager is not already listening. The buttons stay
-            // disabled in both cases.
+            // disabled in both cases, unless StartHost fails.
             if (!NetworkManager.Singleton.IsListening)
             {
-                NetworkManager.Singleton.StartHost();
+                if (!NetworkManager.Singleton.StartHost())
+                {
+                    throw new System.Exception("the transport could not start on port " + port);
+                }
                 SetStatus("Started as Host on port " + port);
             }
         }

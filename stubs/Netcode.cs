@@ -48,7 +48,17 @@ namespace Unity.Netcode
         {
             var data = GetComponent<UnityTransport>().ConnectionData;
             listener = new TcpListener(IPAddress.Parse(data.Address), data.Port);
-            listener.Start();
+            try
+            {
+                listener.Start();
+            }
+            catch (SocketException e)
+            {
+                // As in the engine, a transport that can't listen is logged and StartHost returns false.
+                Debug.LogError("The transport could not listen on port " + data.Port + ": " + e.Message);
+                listener = null;
+                return false;
+            }
             IsServer = IsClient = IsListening = true;
             LocalClientId = 0;
             var accepting = listener;

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using TMPro;
 using Unity.Cinemachine;
@@ -17,7 +19,15 @@ public class NetworkTests
     [Fact]
     public void HostingSpawnsTheOwnedPlayerWithItsCameraAndStartingItems()
     {
-        Scene.Host();
+        Scene.Load();
+        var taken = new TcpListener(IPAddress.Any, Scene.Get<NetworkLauncher>("Launcher").port);
+        taken.Start();
+        Scene.Run("click Launcher/HostButton");
+        taken.Stop();
+        Assert.StartsWith("Failed to start host", Status);
+        Assert.True(ButtonsEnabled);
+
+        Scene.Run("click Launcher/HostButton");
 
         Assert.Equal("Started as Host on port " + Scene.Get<NetworkLauncher>("Launcher").port, Status);
         Assert.False(Scene.Get<Button>("Launcher/HostButton").interactable || Scene.Get<Button>("Launcher/ClientButton").interactable);
