@@ -47,21 +47,20 @@ namespace Unity.Netcode
         public bool StartHost()
         {
             var data = GetComponent<UnityTransport>().ConnectionData;
-            listener = new TcpListener(IPAddress.Parse(data.Address), data.Port);
+            var accepting = new TcpListener(IPAddress.Parse(data.Address), data.Port);
             try
             {
-                listener.Start();
+                accepting.Start();
             }
             catch (SocketException e)
             {
                 // As in the engine, a transport that can't listen is logged and StartHost returns false.
                 Debug.LogError("The transport could not listen on port " + data.Port + ": " + e.Message);
-                listener = null;
                 return false;
             }
+            listener = accepting;
             IsServer = IsClient = IsListening = true;
             LocalClientId = 0;
-            var accepting = listener;
             Task.Run(() => Accept(accepting));
             foreach (var sceneObject in Host.Live<NetworkObject>().Where(o => !o.IsSpawned))
             {
