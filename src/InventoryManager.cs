@@ -491,7 +491,7 @@ public class InventoryManager : MonoBehaviour
         }
 
         // Switch slot by mouseScroll (+1 up, -1 down)
-        float mouseScroll = (float)Input.mouseScrollDelta.y;
+        float mouseScroll = Input.mouseScrollDelta.y;
 
         // Only when the player scrolls
         if (mouseScroll != 0)
