@@ -156,16 +156,14 @@ public class InventoryItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
             return;
         }
 
-        InventoryManager manager = InventoryManager;
-        if (manager == null || manager.InventorySlots == null)
+        if (InventoryManager == null || InventoryManager.InventorySlots == null)
         {
             Debug.LogWarning("InventoryManager or InventorySlots is null!");
             return;
         }
 
         // Find item in inventory slots
-        var slots = manager.InventorySlots;
-        int slotIndex = System.Array.IndexOf(slots, currentSlot);
+        int slotIndex = System.Array.IndexOf(InventoryManager.InventorySlots, currentSlot);
 
         if (slotIndex < 0)
         {
@@ -174,6 +172,6 @@ public class InventoryItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
         }
 
         // Change slot
-        manager.ChangeSelectedSlot(slotIndex);
+        InventoryManager.ChangeSelectedSlot(slotIndex);
     }
 }
