@@ -33,9 +33,9 @@ public class PlayerInteract : NetworkBehaviour
         Collider2D interactable = interactionZone.GetInteractable();
         if (interactable != null && interactable.TryGetComponent<IInteractable>(out var target))
         {
-            var toolCode = playerInventory.InventoryManager?.GetSelectedItem();
-            InteractServerRpc(interactable.GetComponent<NetworkObject>(), toolCode?.itemData?.objectID ?? "");
-            PlayInteractAnimationClientRpc(toolCode?.itemData?.objectID ?? "");
+            var selectedItem = playerInventory.InventoryManager?.GetSelectedItem();
+            InteractServerRpc(interactable.GetComponent<NetworkObject>(), selectedItem?.itemData?.objectID ?? "");
+            PlayInteractAnimationClientRpc(selectedItem?.itemData?.objectID ?? "");
         }
     }
 
